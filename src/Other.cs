@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class Other : Item
+{
+    abstract public override void Use();
+}
