@@ -1,0 +1,7 @@
+public enum AttachmentType
+{
+    Cross,
+    Handle,
+    Sight,
+    Silencer
+}
