@@ -82,7 +82,7 @@ namespace Photon.Pun
         static bool inLobby;
         static int lastViewID;
 
-        public static Player LocalPlayer { get; private set; } = new Player();
+        internal static Player LocalPlayer { get; private set; } = new Player();
         public static bool AutomaticallySyncScene { get; set; }
         public static string NickName { get => LocalPlayer.NickName; set => LocalPlayer.NickName = value; }
         public static Room CurrentRoom => room;
@@ -91,7 +91,6 @@ namespace Photon.Pun
 
         internal static void Post(Action<MonoBehaviourPunCallbacks> callback) => callbacks.Enqueue(callback);
 
-        // Delivers what was posted before this frame.
         internal static void Dispatch()
         {
             for (int n = callbacks.Count; n > 0; n--)

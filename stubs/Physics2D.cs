@@ -16,9 +16,8 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public float gravityScale = 1;
 
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) =>
+        public void AddForce(Vector2 force, ForceMode2D mode) =>
             velocity += mode == ForceMode2D.Impulse ? force : force * Time.deltaTime;
     }
 
@@ -49,7 +48,7 @@ namespace UnityEngine
     public static class Physics2D
     {
         const float Eps = 1e-4f;
-        public static Vector2 gravity = new Vector2(0, -9.81f);
+        static readonly Vector2 gravity = new Vector2(0, -9.81f);
         internal static HashSet<(Collider2D trigger, Collider2D other)> touching = new HashSet<(Collider2D, Collider2D)>();
 
         static Collider2D[] Colliders() => Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToArray();
@@ -84,7 +83,7 @@ namespace UnityEngine
             Collider2D[] colliders = Colliders();
             foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
             {
-                body.velocity += gravity * (body.gravityScale * Time.deltaTime);
+                body.velocity += gravity * Time.deltaTime;
                 Collider2D own = body.GetComponent<Collider2D>();
                 Collider2D[] solids = colliders.Where(c => !c.isTrigger && c.body != body).ToArray();
                 Move(body, own, solids, 0);

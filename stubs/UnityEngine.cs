@@ -42,7 +42,6 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) => o != null && !o.destroyed;
 
-        public static T Instantiate<T>(T original) where T : Object => Engine.Copy(original, null, null, Quaternion.identity, true);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Copy(original, parent, null, Quaternion.identity, true);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Engine.Copy(original, null, position, rotation, true);
 
@@ -178,7 +177,7 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent { get => parentTransform; set => SetParent(value); }
+        public Transform parent => parentTransform;
 
         // Keeps the local position, rotation and scale.
         public void SetParent(Transform newParent)
@@ -339,8 +338,8 @@ namespace UnityEngine
             PlayerPrefs.Open(prefsFile);
         }
 
-        // Loads a requested scene, then runs Start, the network's callbacks, Update, physics,
-        // coroutines and the destroys that are due.
+        // Loads a requested scene, then delivers the network's callbacks posted before this frame and
+        // runs Start, Update, physics, coroutines and the destroys that are due.
         public static void Tick(float deltaTime)
         {
             Time.deltaTime = deltaTime;
@@ -351,12 +350,12 @@ namespace UnityEngine
                 SceneManagement.SceneManager.Load(index);
             }
             Input.NextFrame();
+            Photon.Pun.PhotonNetwork.Dispatch();
             foreach (Behaviour b in Live().Where(b => !b.started))
             {
                 b.started = true;
                 Send(b, "Start");
             }
-            Photon.Pun.PhotonNetwork.Dispatch();
             foreach (Behaviour b in Live().Where(b => b.started))
                 Send(b, "Update");
             Physics2D.Step();

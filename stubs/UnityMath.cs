@@ -140,8 +140,6 @@ namespace UnityEngine
 
         internal static Color Lerp(Color p, Color q, float t) =>
             new Color(Mathf.Lerp(p.r, q.r, t), Mathf.Lerp(p.g, q.g, t), Mathf.Lerp(p.b, q.b, t), Mathf.Lerp(p.a, q.a, t));
-
-        public override string ToString() => $"RGBA({r:0.##}, {g:0.##}, {b:0.##}, {a:0.##})";
     }
 
     public struct GradientColorKey
