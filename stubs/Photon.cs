@@ -247,9 +247,10 @@ namespace Photon.Pun
 
         public static bool LeaveRoom(string nickName)
         {
-            Room room = PhotonNetwork.rooms.FirstOrDefault(r => r.players.Contains(Other(nickName)));
+            Player player = Other(nickName);
+            Room room = PhotonNetwork.rooms.FirstOrDefault(r => r.players.Contains(player));
             if (room != null)
-                PhotonNetwork.Leave(room, Other(nickName));
+                PhotonNetwork.Leave(room, player);
             return room != null;
         }
 

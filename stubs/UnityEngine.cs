@@ -370,8 +370,7 @@ namespace UnityEngine
         }
 
         static IEnumerable<Behaviour> Live() =>
-            objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Behaviour>()).ToArray()
-                .Where(b => b.awoken && b.on && !b.destroyed && b.gameObject.activeInHierarchy);
+            Object.FindObjectsOfType<Behaviour>().Where(b => b.awoken && b.on && !b.destroyed && b.gameObject.activeInHierarchy);
 
         internal static MethodInfo Method(Type type, string name)
         {
