@@ -49,13 +49,13 @@ public class BulletInfo : MonoBehaviour
                 {
                     pv.RPC("RPC_BulletHit", RpcTarget.All, hit.point, hit.normal, true);
                     playerController.Damage(bulletDamage);
-                    Destroy(gameObject);
+                    PhotonNetwork.Destroy(gameObject);
                 }
             }
             else
             {
                 pv.RPC("RPC_BulletHit", RpcTarget.All, hit.point, hit.normal, false);
-                Destroy(gameObject);
+                PhotonNetwork.Destroy(gameObject);
             }
         }
 
@@ -72,9 +72,10 @@ public class BulletInfo : MonoBehaviour
         {
             ParticleSystem.MainModule main = bulletHit.main;
             main.startColor = Color.red;
-            AudioManager.Instance.Play("Hit");
+            if (pv.IsMine)
+                AudioManager.Instance.Play("Hit");
         }
-        else
+        else if (pv.IsMine)
         {
             AudioManager.Instance.Play("WallHit");
         }

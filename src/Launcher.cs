@@ -20,6 +20,7 @@ public class Launcher : MonoBehaviourPunCallbacks
 
     public Transform roomListContent;
     public GameObject roomListItemPrefab;
+    Dictionary<string, RoomInfo> cachedRoomList = new Dictionary<string, RoomInfo>();
 
     [Space(10)]
     public Transform playerListContent;
@@ -47,6 +48,7 @@ public class Launcher : MonoBehaviourPunCallbacks
     
     public override void OnJoinedLobby()
     {
+        cachedRoomList.Clear();
         MenuManager.Instance.OpenMenu("Title");
     }
 
@@ -128,10 +130,15 @@ public class Launcher : MonoBehaviourPunCallbacks
         for (int i = 0; i < roomList.Count; i++)
         {
             if (roomList[i].RemovedFromList)
-                continue;
+                cachedRoomList.Remove(roomList[i].Name);
+            else
+                cachedRoomList[roomList[i].Name] = roomList[i];
+        }
 
+        foreach (RoomInfo info in cachedRoomList.Values)
+        {
             GameObject roomListItem = Instantiate(roomListItemPrefab, roomListContent);
-            roomListItem.GetComponent<RoomListItem>().Setup(roomList[i]);
+            roomListItem.GetComponent<RoomListItem>().Setup(info);
         }
     }
 

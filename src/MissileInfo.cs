@@ -70,13 +70,13 @@ public class MissileInfo : MonoBehaviour
                 {
                     pv.RPC("RPC_BulletHit", RpcTarget.All, hit.point, hit.normal);
                     playerController.Damage(missileDamage);
-                    Destroy(gameObject);
+                    PhotonNetwork.Destroy(gameObject);
                 }
             }
             else
             {
                 pv.RPC("RPC_BulletHit", RpcTarget.All, hit.point, hit.normal);
-                Destroy(gameObject);
+                PhotonNetwork.Destroy(gameObject);
             }
         }
 
@@ -88,7 +88,8 @@ public class MissileInfo : MonoBehaviour
     {
         ParticleSystem bulletHit = Instantiate(bulletHitEffect, hitPoint + hitNormal * .1f, Quaternion.identity);
         Destroy(bulletHit.gameObject, 1);
-        AudioManager.Instance.Play("Explosion");
+        if (pv.IsMine)
+            AudioManager.Instance.Play("Explosion");
         ShakeManager.Instance.Shake(.1f, .2f);
     }
 }

@@ -116,7 +116,7 @@ public class PlayerController : MonoBehaviour
         {
             weaponList[i].gameObject.SetActive(actualWeapon == i);
 
-            if (actualWeapon == i)
+            if (actualWeapon == i && pv.IsMine)
             {
                 weaponImage.sprite = weaponList[actualWeapon].image.sprite;
                 weaponImage.SetNativeSize();

@@ -107,15 +107,16 @@ namespace Photon.Pun
         {
             inLobby = true;
             Post(c => c.OnJoinedLobby());
-            RoomListChanged(null);
+            RoomListChanged(rooms.ToArray());
         }
 
-        // The lobby gets every open room, and a room just closed once, marked RemovedFromList.
-        internal static void RoomListChanged(RoomInfo removed)
+        // The lobby gets every open room on joining, then only the rooms that change: a room just
+        // opened, or one just closed, marked RemovedFromList.
+        internal static void RoomListChanged(params RoomInfo[] changed)
         {
             if (!inLobby)
                 return;
-            List<RoomInfo> list = rooms.Concat(removed == null ? new RoomInfo[0] : new[] { removed }).ToList();
+            List<RoomInfo> list = changed.ToList();
             Post(c => c.OnRoomListUpdate(list));
         }
 
@@ -135,7 +136,7 @@ namespace Photon.Pun
             var created = new Room { Name = roomName, master = master };
             created.players.Add(master);
             rooms.Add(created);
-            RoomListChanged(null);
+            RoomListChanged(created);
             return created;
         }
 

@@ -87,6 +87,10 @@ public class JobTests
         Assert.Equal(new[] { "Room" }, OpenMenus);
         Assert.Equal(new[] { "Bob", PhotonNetwork.NickName }, Shown<PlayerListItem>());
         Assert.Equal("the start button is hidden\n", host.Do("start"));
+        host.Do("other-leave Bob");
+        host.Do("leave");
+        host.Do("open Find");
+        Assert.Empty(Shown<RoomListItem>());
     }
 
     [Fact]
@@ -303,9 +307,10 @@ public class JobTests
     [Fact]
     public void Each_player_label_shows_its_owner_nickname()
     {
-        Play("name Alice");
+        Play("name Alice", "next 0");
         host.Do("other-spawn Bob 5 0");
         Assert.Equal(new[] { "Alice", "Bob" }, Object.FindObjectsOfType<UsernameDisplay>().Select(u => u.text.text));
+        Assert.Equal("Sword", GameObject.Find("WeaponShow").GetComponent<Image>().sprite.name);
     }
 
     [Fact]
