@@ -78,8 +78,8 @@ public class Launcher : MonoBehaviourPunCallbacks
 
         for (int i = 0; i < players.Length; i++)
         {
-            GameObject playerlIstItem = Instantiate(playerListItemPrefab, playerListContent);
-            playerlIstItem.GetComponent<PlayerListItem>().Setup(players[i]);
+            GameObject playerListItem = Instantiate(playerListItemPrefab, playerListContent);
+            playerListItem.GetComponent<PlayerListItem>().Setup(players[i]);
         }
 
         startGameButton.SetActive(PhotonNetwork.IsMasterClient);
@@ -144,7 +144,7 @@ public class Launcher : MonoBehaviourPunCallbacks
 
     public override void OnPlayerEnteredRoom(Player newPlayer)
     {
-        GameObject playerlIstItem = Instantiate(playerListItemPrefab, playerListContent);
-        playerlIstItem.GetComponent<PlayerListItem>().Setup(newPlayer);
+        GameObject playerListItem = Instantiate(playerListItemPrefab, playerListContent);
+        playerListItem.GetComponent<PlayerListItem>().Setup(newPlayer);
     }
 }
