@@ -257,12 +257,12 @@ public class WeaponCustomization : MonoBehaviour
     void ChangeSlider(Slider slider, float target, bool inverted)
     {
         // A single cast serves the whole update.
-        var actualWeapon = GetActualWeapon() as Gun; // Une seule conversion de type pour plus de performance
+        var actualGun = GetActualWeapon() as Gun; // Une seule conversion de type pour plus de performance
 
-        if (actualWeapon != null)
+        if (actualGun != null)
         {
             // Swords show an empty fire rate bar whatever their stat.
-            if (slider.name == "FireRateSlider" && actualWeapon.gunType == GunType.Sword)
+            if (slider.name == "FireRateSlider" && actualGun.gunType == GunType.Sword)
             {
                 // Lerp by a fixed factor each frame eases the bar towards its target rather than
                 // jumping.
@@ -320,10 +320,10 @@ public class WeaponCustomization : MonoBehaviour
     {
         if (GetActualWeapon() is Gun)
         {
-            var actualWeapon = GetActualWeapon() as Gun;
+            var actualGun = GetActualWeapon() as Gun;
 
             // The total is clamped to 0 to 100 and then truncated to an int.
-            return (int)Mathf.Clamp(actualWeapon.bulletSpeed  + GetAttachmentModifier(a => a.bulletSpeedAddition), 0, 100);
+            return (int)Mathf.Clamp(actualGun.bulletSpeed  + GetAttachmentModifier(a => a.bulletSpeedAddition), 0, 100);
         }
 
         return 0;
@@ -333,9 +333,9 @@ public class WeaponCustomization : MonoBehaviour
     {
         if (GetActualWeapon() is Gun)
         {
-            var actualWeapon = GetActualWeapon() as Gun;
+            var actualGun = GetActualWeapon() as Gun;
 
-            return (int)Mathf.Clamp(actualWeapon.bulletDamage + GetAttachmentModifier(a => a.bulletDamageAddition), 0, 100);
+            return (int)Mathf.Clamp(actualGun.bulletDamage + GetAttachmentModifier(a => a.bulletDamageAddition), 0, 100);
         }
 
         return 0;
@@ -345,10 +345,10 @@ public class WeaponCustomization : MonoBehaviour
     {
         if (GetActualWeapon() is Gun)
         {
-            var actualWeapon = GetActualWeapon() as Gun;
+            var actualGun = GetActualWeapon() as Gun;
 
             // Fire rate stays a float, clamped to 0 to 10.
-            return Mathf.Clamp(actualWeapon.fireRate + GetAttachmentModifier(a => a.fireRateAddition), 0, 10f);
+            return Mathf.Clamp(actualGun.fireRate + GetAttachmentModifier(a => a.fireRateAddition), 0, 10f);
         }
 
         return 0;
@@ -358,10 +358,10 @@ public class WeaponCustomization : MonoBehaviour
     {
         if (GetActualWeapon() is Gun)
         {
-            var actualWeapon = GetActualWeapon() as Gun;
+            var actualGun = GetActualWeapon() as Gun;
 
             // Spread is clamped to 0 to 90 and truncated.
-            return (int)Mathf.Clamp(actualWeapon.fireSpread + GetAttachmentModifier(a => a.fireSpreadAddition), 0, 90);
+            return (int)Mathf.Clamp(actualGun.fireSpread + GetAttachmentModifier(a => a.fireSpreadAddition), 0, 90);
         }
 
         return 0;
